@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NewWeaponBonus : MonoBehaviour {
+
+	public GameObject endLevelPref;
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class OnWeapon : MonoBehaviour {							// marks a weapon that lies free
+}

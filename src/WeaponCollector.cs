@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WeaponCollector : MonoBehaviour {
+
+	public GameObject[] Weapons;									// weapon prefabs
+}

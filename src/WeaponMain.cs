@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WeaponMain : MonoBehaviour {
+
+	public GameObject player;										// the body that holds it
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class victoryMainPrefab : MonoBehaviour {
+
+	public GameObject resurces;									// the GetResourcesPlayMode child
+}
