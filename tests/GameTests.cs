@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -275,5 +276,31 @@ public class GameTests {
 	[Fact]
 	public void J15_MoreGameAsksTheSdk() {
 		Assert.Contains("ad MoreGame", Play("load 1 story", "press MoreGame"));
+	}
+
+	[Fact]
+	public void J16_StoreDeclinesAndGrantsNothing() {
+		string log = Play("load 1 story", "call IAP InAppManager BuyProductID gem500", "call IAP InAppManager RestorePurchases");
+		Assert.Contains("gem500 failed: PaymentDeclined", log);
+		Assert.Contains("RestorePurchases: True", log);
+		Assert.Equal(0, Pref("gem"));
+	}
+
+	[Fact]
+	public void PaidPurchasesGrantWhatTheirIdsName() {
+		Play("load 1 story");
+		UnityPurchasing.pays = true;
+		try
+		{
+			foreach(string id in new string[] { "coins15k", "coins50k", "coins200k", "gem120", "gem500", "gem1500", "gem5000", "gp_no_ads" })
+				Run("call IAP InAppManager BuyProductID " + id);
+		}
+		finally
+		{
+			UnityPurchasing.pays = false;
+		}
+		Assert.Equal(265000, Pref("gold"));
+		Assert.Equal(7120, Pref("gem"));
+		Assert.Equal(1, Pref("noads"));
 	}
 }

@@ -1,10 +1,13 @@
 using UnityEngine;
+using UnityEngine.Purchasing;
 
 
 namespace IAP
 {
-    public class InAppManager : MonoBehaviour
+    public class InAppManager : MonoBehaviour, IStoreListener
     {
+        IStoreController storeController;
+        IExtensionProvider storeExtensions;
 
     
         /// <summary>
@@ -27,20 +30,66 @@ namespace IAP
 
         void Start()
         {
-      
+            InitializePurchasing();
         }
 
 
         public void InitializePurchasing()
         {
-        
+            if (storeController != null)
+                return;
+            ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+            foreach (string id in new string[] { pgold2000, pgold5000, pgold15000, pgem20, pgem50, pgem500, pgem5000 })
+                builder.AddProduct(id, ProductType.Consumable);
+            builder.AddProduct(pNoAds, ProductType.NonConsumable);
+            UnityPurchasing.Initialize(this, builder);
+        }
+
+        public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
+        {
+            storeController = controller;
+            storeExtensions = extensions;
         }
 
     
         public void BuyProductID(string productId)
         {
-        
-       
+            if (storeController == null)
+            {
+                Debug.Log("BuyProductID " + productId + ": the store is not ready");
+                return;
+            }
+            Product product = storeController.products.WithID(productId);
+            if (product != null && product.availableToPurchase)
+                storeController.InitiatePurchase(product);
+            else
+                Debug.Log("BuyProductID " + productId + ": no such product to buy");
+        }
+
+        public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
+        {
+            switch (args.purchasedProduct.definition.id)
+            {
+                case pgold2000: Add("gold", 15000); break;
+                case pgold5000: Add("gold", 50000); break;
+                case pgold15000: Add("gold", 200000); break;
+                case pgem20: Add("gem", 120); break;
+                case pgem50: Add("gem", 500); break;
+                case pgem500: Add("gem", 1500); break;
+                case pgem5000: Add("gem", 5000); break;
+                case pNoAds: PlayerPrefs.SetInt("noads", 1); break;
+            }
+            return PurchaseProcessingResult.Complete;
+        }
+
+        void Add(string key, int amount)
+        {
+            PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) + amount);
+        }
+
+        public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
+        {
+            Debug.Log("Purchase of " + product.definition.id + " failed: " + failureReason);
         }
 
 
@@ -48,7 +97,12 @@ namespace IAP
 
         public void RestorePurchases()
         {
-        
+            if (storeController == null)
+            {
+                Debug.Log("RestorePurchases: the store is not ready");
+                return;
+            }
+            storeExtensions.GetExtension<IAppleExtensions>().RestoreTransactions(result => Debug.Log("RestorePurchases: " + result));
         }
 
 
