@@ -241,7 +241,7 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		w = y - 10;
 		if(w < 2)
 			w = 2;
-		GameObject obj = (GameObject)Instantiate(GameObject.Find("_WeaponCollector").GetComponent<WeaponCollector>().Weapons[Random.Range(w,y)],
+		GameObject obj = Instantiate(GameObject.Find("_WeaponCollector").GetComponent<WeaponCollector>().Weapons[Random.Range(w,y)],
 		                                         GameObject.Find("HERO").transform.position+new Vector3(4.5f,0,0),transform.rotation);
 		Instantiate(GameObject.Find("weaponHere"),obj.transform.position,obj.transform.rotation);
 	}
@@ -291,7 +291,7 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		// it is created hidden in tempWin and shown by the chest buttons.
 		if(victoryMainPrefab.name != "Dialog")
 		{
-			gg = (GameObject)Instantiate(victoryMainPrefab,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+			gg = Instantiate(victoryMainPrefab,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
 			gg.transform.parent = Camera.main.transform;
 			gg.transform.localPosition = Vector3.zero;
 			gg.name = "victoryMainPrefab";
@@ -300,9 +300,9 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		{
 			victoryMainPrefab.active = true;
 			if(victoryMainPrefab.GetComponent<NewWeaponBonus>())
-				gg = (GameObject)Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonus>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+				gg = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonus>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
 			else
-				gg = (GameObject)Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonusScroll>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+				gg = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonusScroll>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
 			gg.transform.parent = Camera.main.transform;
 			gg.transform.localPosition = Vector3.zero;
 			gg.name = "victoryMainPrefab";
@@ -388,7 +388,7 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 			SDKManager.GetInstance().ResAds();
 		gameEnd = true;
 		GameObject.Find("Canvas").active = false;
-		GameObject gg = (GameObject)Instantiate(defeatMainPrefab,Camera.main.transform.position,defeatMainPrefab.transform.rotation);
+		GameObject gg = Instantiate(defeatMainPrefab,Camera.main.transform.position,defeatMainPrefab.transform.rotation);
 		gg.transform.parent = Camera.main.transform;
 		gg.transform.localPosition = Vector3.zero;
 		gg.name = "defeatMainPrefab";

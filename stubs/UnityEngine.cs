@@ -30,9 +30,9 @@ namespace UnityEngine {
 		}
 
 		// Copies the object with its children and components; references inside the copy point at the copy.
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			GameObject copy = Copy((GameObject)original, map);
+			GameObject copy = Copy(original as GameObject, map);
 			copy.name = original.name + "(Clone)";
 			copy.transform.localPosition = position;
 			foreach (Object o in map.Values)
@@ -41,7 +41,7 @@ namespace UnityEngine {
 						Object v = f.GetValue(o) as Object;
 						if (!ReferenceEquals(v, null) && map.ContainsKey(v)) f.SetValue(o, map[v]);
 					}
-			return copy;
+			return copy as T;
 		}
 
 		static GameObject Copy(GameObject g, Dictionary<Object, Object> map) {
