@@ -71,8 +71,7 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		joy.active = true;
 		if(releaseButton)
 			releaseButton.GetComponent<UnityEngine.UI.Button>().enabled = true;
-		GameObject [] gobj = players;
-		foreach(GameObject g in gobj)
+		foreach(GameObject g in players)
 		{
 			g.GetComponent<Controll>().StartFight();
 		}
@@ -312,8 +311,7 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		if(StoryMode)
 		{
 			// StoryLevel is stored as a string, so it is parsed, incremented and written back.
-			string x = "" + (int.Parse(PlayerPrefs.GetString("StoryLevel"))+1);
-			PlayerPrefs.SetString("StoryLevel", x);
+			PlayerPrefs.SetString("StoryLevel", "" + (int.Parse(PlayerPrefs.GetString("StoryLevel"))+1));
 			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().StoryModeRes();
 		}
 		if(multiplayerMode)
