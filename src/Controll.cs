@@ -92,8 +92,8 @@ public class Controll : MonoBehaviour {
 		}
 	}
 
-	public void SetWeapon (GameObject gg) {
-		weapon = gg;
+	public void SetWeapon (GameObject newWeapon) {
+		weapon = newWeapon;
 		if(bot == false)
 		{
 			ButtonReleaseWeap.active = true;
@@ -180,28 +180,28 @@ public class Controll : MonoBehaviour {
 			// Each axis is clamped on its own, and the other axis is scaled by the same factor so
 			// the direction is kept. With a limit of 10, (20, 6) becomes (10, 3). The y checks
 			// then run on that result.
-			Vector2 xxx = GetComponent<Rigidbody2D>().velocity;				// ограничеение на скорость 
-			if(xxx.x > limitVelocity)
+			Vector2 velocity = GetComponent<Rigidbody2D>().velocity;				// ограничеение на скорость 
+			if(velocity.x > limitVelocity)
 			{
-				float y = limitVelocity / xxx.x;
-				xxx = new Vector2(limitVelocity,xxx.y * y);
+				float scale = limitVelocity / velocity.x;
+				velocity = new Vector2(limitVelocity,velocity.y * scale);
 			}
-			if(xxx.x < -limitVelocity)
+			if(velocity.x < -limitVelocity)
 			{
-				float y = -limitVelocity / xxx.x;
-				xxx = new Vector2(-limitVelocity,xxx.y * y);
+				float scale = -limitVelocity / velocity.x;
+				velocity = new Vector2(-limitVelocity,velocity.y * scale);
 			}
-			if(xxx.y > limitVelocity)
+			if(velocity.y > limitVelocity)
 			{
-				float y = limitVelocity / xxx.y;
-				xxx = new Vector2(xxx.x * y,limitVelocity);
+				float scale = limitVelocity / velocity.y;
+				velocity = new Vector2(velocity.x * scale,limitVelocity);
 			}
-			if(xxx.y < -limitVelocity)
+			if(velocity.y < -limitVelocity)
 			{
-				float y = -limitVelocity / xxx.y;
-				xxx = new Vector2(xxx.x * y,-limitVelocity);
+				float scale = -limitVelocity / velocity.y;
+				velocity = new Vector2(velocity.x * scale,-limitVelocity);
 			}
-			GetComponent<Rigidbody2D>().velocity = xxx;
+			GetComponent<Rigidbody2D>().velocity = velocity;
 		}	
 	}
 	
