@@ -231,16 +231,16 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		// upper bound is scene + 5, clamped to 16..24, and the lower bound is upper - 10, at least
 		// 2. Scene "7" gives 12, raised to 16, so an index from 6 to 15 is picked, since the upper
 		// bound is exclusive.
-		int y = int.Parse(Application.loadedLevelName) + 5;
-		int w = 0;
-		if(y > 24)
-			y = 24;
-		if(y < 16)
-			y = 16;
-		w = y - 10;
-		if(w < 2)
-			w = 2;
-		GameObject obj = Instantiate(GameObject.Find("_WeaponCollector").GetComponent<WeaponCollector>().Weapons[Random.Range(w,y)],
+		int upper = int.Parse(Application.loadedLevelName) + 5;
+		int lower = 0;
+		if(upper > 24)
+			upper = 24;
+		if(upper < 16)
+			upper = 16;
+		lower = upper - 10;
+		if(lower < 2)
+			lower = 2;
+		GameObject obj = Instantiate(GameObject.Find("_WeaponCollector").GetComponent<WeaponCollector>().Weapons[Random.Range(lower,upper)],
 		                                         GameObject.Find("HERO").transform.position+new Vector3(4.5f,0,0),transform.rotation);
 		Instantiate(GameObject.Find("weaponHere"),obj.transform.position,obj.transform.rotation);
 	}
@@ -285,41 +285,41 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 		gameEnd = true;
 		if(GameObject.Find("Canvas"))
 			GameObject.Find("Canvas").active = false;
-		GameObject gg;
+		GameObject endScreen;
 		// A prefab named "Dialog" is a bonus dialog that is shown directly. The end screen behind
 		// it is created hidden in tempWin and shown by the chest buttons.
 		if(victoryMainPrefab.name != "Dialog")
 		{
-			gg = Instantiate(victoryMainPrefab,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
-			gg.transform.parent = Camera.main.transform;
-			gg.transform.localPosition = Vector3.zero;
-			gg.name = "victoryMainPrefab";
+			endScreen = Instantiate(victoryMainPrefab,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+			endScreen.transform.parent = Camera.main.transform;
+			endScreen.transform.localPosition = Vector3.zero;
+			endScreen.name = "victoryMainPrefab";
 		}
 		else
 		{
 			victoryMainPrefab.active = true;
 			if(victoryMainPrefab.GetComponent<NewWeaponBonus>())
-				gg = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonus>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+				endScreen = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonus>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
 			else
-				gg = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonusScroll>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
-			gg.transform.parent = Camera.main.transform;
-			gg.transform.localPosition = Vector3.zero;
-			gg.name = "victoryMainPrefab";
-			tempWin = gg;
-			gg.active = false;
+				endScreen = Instantiate(victoryMainPrefab.GetComponent<NewWeaponBonusScroll>().endLevelPref,Camera.main.transform.position,victoryMainPrefab.transform.rotation);
+			endScreen.transform.parent = Camera.main.transform;
+			endScreen.transform.localPosition = Vector3.zero;
+			endScreen.name = "victoryMainPrefab";
+			tempWin = endScreen;
+			endScreen.active = false;
 		}
 		if(StoryMode)
 		{
 			// StoryLevel is stored as a string, so it is parsed, incremented and written back.
 			PlayerPrefs.SetString("StoryLevel", "" + (int.Parse(PlayerPrefs.GetString("StoryLevel"))+1));
-			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().StoryModeRes();
+			endScreen.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().StoryModeRes();
 		}
 		if(multiplayerMode)
 		{
 			PlayerPrefs.SetInt("wins", PlayerPrefs.GetInt("wins")+1);
 			PlayerPrefs.SetInt("rank", PlayerPrefs.GetInt("rank")+Random.Range(9,22));
 
-			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().MultiplayerModeRes(1);
+			endScreen.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().MultiplayerModeRes(1);
 
 			// winCoef is kept within 0..15 by these two bounded steps.
 			if(PlayerPrefs.GetInt("winCoef") < 15)
@@ -386,26 +386,26 @@ public class MainConfig : MonoBehaviour {							// Основной конфиг
 			SDKManager.GetInstance().ResAds();
 		gameEnd = true;
 		GameObject.Find("Canvas").active = false;
-		GameObject gg = Instantiate(defeatMainPrefab,Camera.main.transform.position,defeatMainPrefab.transform.rotation);
-		gg.transform.parent = Camera.main.transform;
-		gg.transform.localPosition = Vector3.zero;
-		gg.name = "defeatMainPrefab";
+		GameObject endScreen = Instantiate(defeatMainPrefab,Camera.main.transform.position,defeatMainPrefab.transform.rotation);
+		endScreen.transform.parent = Camera.main.transform;
+		endScreen.transform.localPosition = Vector3.zero;
+		endScreen.name = "defeatMainPrefab";
 		
 		if(StoryMode)
 		{
-			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().StoryModeResDefeat();
+			endScreen.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().StoryModeResDefeat();
 		}
 		if(multiplayerMode)
 		{
 			PlayerPrefs.SetInt("lose", PlayerPrefs.GetInt("lose")+1);
-			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().MultiplayerModeRes(2);
+			endScreen.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().MultiplayerModeRes(2);
 			
 			if(PlayerPrefs.GetInt("winCoef") > 0)
 				PlayerPrefs.SetInt("winCoef", PlayerPrefs.GetInt("winCoef")-1);
 		}
 		if(survival)
 		{
-			gg.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().SurvivalModeRes(deathNum);
+			endScreen.GetComponent<victoryMainPrefab>().resurces.GetComponent<GetResources>().SurvivalModeRes(deathNum);
 			// SurvDeath keeps the best survival count.
 			if(PlayerPrefs.GetInt("SurvDeath") < deathNum)
 			{
