@@ -34,7 +34,7 @@ public class GameTests {
 	static int Pref(string key) { return PlayerPrefs.GetInt(key); }
 
 	[Fact]
-	public void J1_PlayerGetsSavedSkinAndUpgradesBotsDoNot() {
+	public void PlayerGetsSavedSkinAndUpgradesBotsDoNot() {
 		Play("int curSkin 2", "int maxHp 3", "int stunLess 10", "int speed 2", "int chanceRevive 5", "int regenHp 4", "load 1 story");
 		Stats hero = C<Stats>("HERO");
 		Assert.Equal(150, hero.maxHp);
@@ -51,7 +51,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_SetSkinDressesEveryPartAndAddsItsHp() {
+	public void SetSkinDressesEveryPartAndAddsItsHp() {
 		Play("load 1 story", "call bot1Body Controll SetSkin 1");
 		string sprites = "";
 		foreach(Transform part in GameObject.Find("bot1").transform)
@@ -64,7 +64,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_ReleaseButtonFreesTheWeapon() {
+	public void ReleaseButtonFreesTheWeapon() {
 		Play("load 1 story", Fight, "frames 1", "call HEROBody Controll SetWeapon weapon");
 		Assert.NotNull(GameObject.Find("ButtonReleaseWeap"));
 		Run("press ButtonReleaseWeap");
@@ -85,7 +85,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_JoystickMovesUnlessStunnedAndLettingGoDampsTheWeapon() {
+	public void JoystickMovesUnlessStunnedAndLettingGoDampsTheWeapon() {
 		Play("int stunLess 10", "load 1 story", Fight, "frames 1", "call HERO Stats DoDamage 1 2", "axis 1 0", "frames 1");
 		Rigidbody2D body = C<Rigidbody2D>("HEROBody");
 		Assert.Equal(1.38f, C<Controll>("HEROBody").stun, 3);
@@ -111,7 +111,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J5_LevelWaitsForStartFight() {
+	public void LevelWaitsForStartFight() {
 		Play("load 1 story");
 		Assert.Equal(1, Pref("numLvlPlayer"));
 		Assert.Equal(2, C<MainConfig>("MainConfig").deathForWin);
@@ -135,7 +135,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_StoryVictoryAdvancesTheLevelAndPays() {
+	public void StoryVictoryAdvancesTheLevelAndPays() {
 		string log = Play("load 1 story", Fight, Kill("bot1"), Kill("bot2"), "frames 1");
 		Assert.NotNull(GameObject.Find("victoryMainPrefab"));
 		Assert.Null(GameObject.Find("Canvas"));
@@ -164,7 +164,7 @@ public class GameTests {
 	[Theory]
 	[InlineData(0, 2)]
 	[InlineData(5, 5)]
-	public void J7_SurvivalDefeatPaysPerDeathAndKeepsTheBest(int best, int kept) {
+	public void SurvivalDefeatPaysPerDeathAndKeepsTheBest(int best, int kept) {
 		Play("int SurvDeath " + best, "load 1 survival", Fight, Kill("bot1"), Kill("bot2"), "frames 1", Kill("HERO"));
 		Assert.NotNull(GameObject.Find("defeatMainPrefab"));
 		Assert.Equal(40, Pref("gold"));
@@ -172,7 +172,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J8_PauseStopsTimeAndPlayResumes() {
+	public void PauseStopsTimeAndPlayResumes() {
 		Play("load 1 story", Fight, "frames 1", "press pause");
 		Transform menu = GameObject.Find("pauseMenu").transform;
 		Assert.Equal(0, Time.timeScale);
@@ -186,7 +186,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J9_EndScreenButtons() {
+	public void EndScreenButtons() {
 		string log = Play("load 1 story", Fight, Kill("bot1"), Kill("bot2"), "frames 1", "click b_receive2", "click b_nextLevel", "click b_restart", "click b_exit");
 		Assert.Equal(300, Pref("gold"));
 		Assert.Contains("LoadLevel 2\nLoadLevel 1\nad 4 2001", log);
@@ -197,7 +197,7 @@ public class GameTests {
 	[InlineData("chest", "ChestOpenInGame", "b_equip")]
 	[InlineData("chest", "ChestOpenInGame", "b_destroyParent")]
 	[InlineData("scroll", "ChestOpenScrollInGame", "b_destroyParent2")]
-	public void J10_ChestButtonsShowTheWaitingEndScreen(string bonus, string chest, string button) {
+	public void ChestButtonsShowTheWaitingEndScreen(string bonus, string chest, string button) {
 		Play("int lastItem 7", "load 1 story " + bonus, Fight, Kill("bot1"), Kill("bot2"), "frames 1", "spawn " + chest);
 		Assert.NotNull(GameObject.Find("Dialog"));
 		Assert.Null(GameObject.Find("victoryMainPrefab"));
@@ -209,7 +209,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J11_WeaponOfferCloseOrTakeAWeaponBesideHero() {
+	public void WeaponOfferCloseOrTakeAWeaponBesideHero() {
 		Play("load 1 story", "spawn weaponOffer", "click b_notNeed");
 		Assert.Null(GameObject.Find("weaponOffer(Clone)"));
 		Assert.Null(GameObject.Find("weaponHere(Clone)"));
@@ -232,7 +232,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_StoryDeathOffersReviveOnlyOnce() {
+	public void StoryDeathOffersReviveOnlyOnce() {
 		Play("load 1 story", Fight, Kill("HERO"));
 		Assert.NotNull(GameObject.Find("reviveHero"));
 		Assert.Equal(0, Time.timeScale);
@@ -245,7 +245,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_DecliningReviveEndsInOneStoryDefeat() {
+	public void DecliningReviveEndsInOneStoryDefeat() {
 		string log = Play("load 1 story", Fight, Kill("HERO"), "click b_notNeedRevive", Kill("HERO"));
 		Assert.Null(GameObject.Find("reviveHero"));
 		Assert.NotNull(GameObject.Find("defeatMainPrefab"));
@@ -265,7 +265,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J13_J14_SurvivalCountsDeadBotsAndReplacesThemByPlayerZero() {
+	public void SurvivalCountsDeadBotsAndReplacesThemByPlayerZero() {
 		Play("load 1 survival", Fight, Kill("bot1"), "frames 1");
 		MainConfig config = C<MainConfig>("MainConfig");
 		Assert.Equal("1", C<TextMesh>("t_death").text);
@@ -274,12 +274,12 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J15_MoreGameAsksTheSdk() {
+	public void MoreGameAsksTheSdk() {
 		Assert.Contains("ad MoreGame", Play("load 1 story", "press MoreGame"));
 	}
 
 	[Fact]
-	public void J16_StoreDeclinesAndGrantsNothing() {
+	public void StoreDeclinesAndGrantsNothing() {
 		string log = Play("load 1 story", "call IAP InAppManager BuyProductID gem500", "call IAP InAppManager RestorePurchases");
 		Assert.Contains("gem500 failed: PaymentDeclined", log);
 		Assert.Contains("RestorePurchases: True", log);
