@@ -63,11 +63,12 @@ public static class Host {
 				Console.WriteLine(f != null ? f.GetValue(o) : type.GetProperty(a[3]).GetValue(o));
 			else
 			{
-				ParameterInfo[] ps = type.GetMethod(a[3]).GetParameters();
+				MethodInfo method = type.GetMethod(a[3]);
+				ParameterInfo[] ps = method.GetParameters();
 				object[] args = new object[ps.Length];
 				for(int i = 0; i < ps.Length; i++)
 					args[i] = Value(a[4 + i], ps[i].ParameterType);
-				type.GetMethod(a[3]).Invoke(o, args);
+				method.Invoke(o, args);
 			}
 			break;
 		}
